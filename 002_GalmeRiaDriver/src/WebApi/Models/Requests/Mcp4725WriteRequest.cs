@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace GalmeRia.Driver.WebApi.Models.Requests
+{
+    public class Mcp4725WriteRequest
+    {
+        [Range(0, 5)]
+        public double Voltage { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace GalmeRia.Driver.WebApi.Models.Requests
+{
+    public class TdcsWriteRequest: BaseRequest
+    {
+        [Range(0, 4)]
+        public double Voltage { get; set; }
+    }
+}
