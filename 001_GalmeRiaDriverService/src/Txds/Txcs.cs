@@ -88,7 +88,7 @@ namespace GalmeRia.Driver.Service.Txds
 		private void StopCallback(object state)
 		{
 			Thread.Sleep(500);
-			if (_operationModel.TransmissionStep != TransmissionStep.Finish)
+			if (_operationModel.TransmissionStep != TransmissionStep.Disposed)
 			{
 				InitDisposeModule(false);
 			}
@@ -116,7 +116,7 @@ namespace GalmeRia.Driver.Service.Txds
 			{
 				if (_taskSchedular.IsCancellationRequested)
 				{
-					_operationModel.TransmissionStep = TransmissionStep.Dispose;
+					_operationModel.TransmissionStep = TransmissionStep.Disposing;
 				}
 
 				switch (_operationModel.TransmissionStep)
@@ -124,19 +124,19 @@ namespace GalmeRia.Driver.Service.Txds
 					case TransmissionStep.Init:
 						InitDisposeModule(true);
 						break;
-					case TransmissionStep.Start:
+					case TransmissionStep.Starting:
 						StartModule();
 						break;
-					case TransmissionStep.Run:
+					case TransmissionStep.Running:
 						RunModule();
 						break;
-					case TransmissionStep.Stop:
+					case TransmissionStep.Stopping:
 						StopModule();
 						break;
-					case TransmissionStep.Dispose:
+					case TransmissionStep.Disposing:
 						InitDisposeModule(false);
 						break;
-					case TransmissionStep.Finish:
+					case TransmissionStep.Disposed:
 						Stop();
 						break;
 				}
@@ -177,18 +177,18 @@ namespace GalmeRia.Driver.Service.Txds
 			}
 			finally
 			{
-				_operationModel.TransmissionStep = init ? TransmissionStep.Start : TransmissionStep.Finish;
+				_operationModel.TransmissionStep = init ? TransmissionStep.Starting : TransmissionStep.Disposed;
 			}
 		}
 		private void StartModule()
 		{
 			RunStep(_operationModel.StartSteps);
-			_operationModel.TransmissionStep = TransmissionStep.Run;
+			_operationModel.TransmissionStep = TransmissionStep.Running;
 		}
 		private void StopModule()
 		{
 			RunStep(_operationModel.StopSteps);
-			_operationModel.TransmissionStep = TransmissionStep.Dispose;
+			_operationModel.TransmissionStep = TransmissionStep.Disposing;
 		}
 		private void RunModule()
 		{
@@ -199,7 +199,7 @@ namespace GalmeRia.Driver.Service.Txds
 
 			if (_operationModel.EndTime.Subtract(DateTime.Now) < _operationModel.TimespanToStopping)
 			{
-				_operationModel.TransmissionStep = TransmissionStep.Stop;
+				_operationModel.TransmissionStep = TransmissionStep.Stopping;
 			}
 		}
 		private void RunStep(System.Collections.Generic.List<TStep> steps)

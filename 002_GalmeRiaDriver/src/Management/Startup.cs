@@ -83,8 +83,7 @@ namespace GalmeRia.Driver.Management
 
             services.AddSingleton(p =>
             {
-                return new System.Device.Gpio.GpioController(System.Device.Gpio.PinNumberingScheme.Board,
-                    new System.Device.Gpio.Drivers.RaspberryPi3Driver());
+                return new System.Device.Gpio.GpioController(new System.Device.Gpio.Drivers.RaspberryPi3Driver());
             });
             services.AddSingleton(p =>
             {

@@ -122,19 +122,19 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
             try
             {
                 // Channels not selected keep their last value.
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.CH0))
+                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel0))
                 {
                     _result.Channel0 = ToVoltage(_device.ReadChannel(0));
                 }
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.CH1))
+                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel1))
                 {
                     _result.Channel1 = ToVoltage(_device.ReadChannel(1));
                 }
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.CH2))
+                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel2))
                 {
                     _result.Channel2 = ToVoltage(_device.ReadChannel(2));
                 }
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.CH3))
+                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel3))
                 {
                     _result.Channel3 = ToVoltage(_device.ReadChannel(3));
                 }

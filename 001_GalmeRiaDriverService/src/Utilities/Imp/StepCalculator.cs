@@ -19,10 +19,10 @@ namespace GalmeRia.Driver.Service.Utilities.Imp
                     case TransmissionType.Linear:
                         values = Calculate(doubleMin, doubleMax, step, 0, false, reverse);
                         break;
-                    case TransmissionType.ExponantialUp:
+                    case TransmissionType.LowExponantial:
                         values = Calculate(doubleMin, doubleMax, step, power, true, reverse);
                         break;
-                    case TransmissionType.ExponantialDown:
+                    case TransmissionType.HighExponantial:
                         values = Calculate(doubleMin, doubleMax, step, power, false, reverse);
                         break;
                 }

@@ -29,7 +29,7 @@ namespace GalmeRia.Driver.Management.Controllers
         private readonly ITaskSchedular taskSchedular;
         private readonly IOptions<DeviceSettings> deviceSettings;
         private static byte LastGain = 100;
-        private static GalmeRia.Driver.Settings.Spi.Shape LastShape = GalmeRia.Driver.Settings.Spi.Shape.Sin;
+        private static GalmeRia.Driver.Settings.Spi.Shape LastShape = GalmeRia.Driver.Settings.Spi.Shape.Sinus;
         private static int LastFrequency = 1000;
 
         public DeviceController(ILogger<DeviceController> logger,

@@ -15,9 +15,9 @@ namespace GalmeRia.Driver.WebApi.Models.Requests
         [Range(0.1, 100)]
         public double ExponantialPower { get; set; } = 4;
 
-        public TransmissionType StartType { get; set; } = TransmissionType.StartUrl;
+        public TransmissionType StartType { get; set; } = TransmissionType.Linear;
 
-        public TransmissionType StopType { get; set; } = TransmissionType.StopUrl;
+        public TransmissionType StopType { get; set; } = TransmissionType.Linear;
 
         public string StopUrl { get; set; }
     }
