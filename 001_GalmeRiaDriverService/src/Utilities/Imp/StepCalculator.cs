@@ -80,7 +80,10 @@ namespace GalmeRia.Driver.Service.Utilities.Imp
                 }
             }
 
-            result.RemoveAt(1);
+            if (result[1] == result[0])
+            {
+                result.RemoveAt(1);
+            }
             if (result.Last() < maximum)
             {
                 result.RemoveAt(result.Count - 1);
