@@ -56,7 +56,7 @@ namespace GalmeRia.Driver.Tests
 
             _settings.Ads1115Settings.ReadChannel = Channels.Channel3;
             File.WriteAllText("ads1115.txt", "0 0 0 32767");
-            var second = ReadAfter(first.LastReadTime);
+            var second = ReadAfter(DateTime.Now);
 
             Assert.Equal(new[] { 4096, -16384 * 4096 / 32767.0, 8192 * 4096 / 32767.0, 4096 }, new[] { second.Channel0, second.Channel1, second.Channel2, second.Channel3 });
             Assert.True(_device.IsValidRead());
