@@ -83,32 +83,29 @@ namespace GalmeRia.Driver.Tests
         public List<string> I2cWrites => With("Data").Select(p => (string)p["Data"]).ToList();
 
         /// <summary>
-        /// The serial words clocked in (rising clock edges) while the enable pin is low, one per frame.
+        /// The serial words clocked in (on rising clock edges) while the enable pin is low, one per
+        /// low period of the enable pin. Writes that leave a pin's level as it was are no edges.
         /// </summary>
         public List<long> Words(int enablePin, int clockPin = 23, int dataPin = 19)
         {
             var words = new List<long>();
-            var inFrame = false;
+            var levels = new Dictionary<int, PinValue>();
             var (word, bits) = (0L, 0);
-            var data = PinValue.Low;
             foreach (var (pin, level) in PinWrites)
             {
-                if (pin == enablePin)
+                var changed = !levels.TryGetValue(pin, out var last) || last != level;
+                levels[pin] = level;
+                if (pin == enablePin && changed)
                 {
-                    if (level == PinValue.High && inFrame && bits > 0)
+                    if (level == PinValue.High && bits > 0)
                     {
                         words.Add(word);
                     }
-                    inFrame = level == PinValue.Low;
                     (word, bits) = (0, 0);
                 }
-                else if (pin == dataPin)
+                else if (pin == clockPin && changed && level == PinValue.High && levels.GetValueOrDefault(enablePin) == PinValue.Low)
                 {
-                    data = level;
-                }
-                else if (pin == clockPin && level == PinValue.High && inFrame)
-                {
-                    (word, bits) = ((word << 1) | (data == PinValue.High ? 1L : 0L), bits + 1);
+                    (word, bits) = ((word << 1) | (levels.GetValueOrDefault(dataPin) == PinValue.High ? 1L : 0L), bits + 1);
                 }
             }
             return words;

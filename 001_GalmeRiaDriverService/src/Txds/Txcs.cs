@@ -183,6 +183,7 @@ namespace GalmeRia.Driver.Service.Txds
 		private void StartModule()
 		{
 			RunStep(_operationModel.StartSteps);
+			_mediaPlayer.RunProcessMusic();
 			_operationModel.TransmissionStep = TransmissionStep.Running;
 		}
 		private void StopModule()

@@ -7,7 +7,7 @@ namespace GalmeRia.Driver.WebApi.Models.Requests
 {
     public class TacsWriteRequest: BaseRequest
     {
-        [Range(0, 4)]
+        [Range(0.0, 4.0)]
         public double Gain { get; set; }
         [JsonConverter(typeof(StringEnumConverter))]
         public Shape Shape { get; set; }

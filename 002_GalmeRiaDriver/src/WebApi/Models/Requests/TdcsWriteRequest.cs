@@ -4,7 +4,7 @@ namespace GalmeRia.Driver.WebApi.Models.Requests
 {
     public class TdcsWriteRequest: BaseRequest
     {
-        [Range(0, 4)]
+        [Range(0.0, 4.0)]
         public double Voltage { get; set; }
     }
 }
