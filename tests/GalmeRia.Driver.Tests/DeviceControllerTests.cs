@@ -20,7 +20,6 @@ namespace GalmeRia.Driver.Tests
 
         public void Dispose()
         {
-            _service.Get<IAds1115Device>().Stop();
             _service.Dispose();
             File.Delete("ads1115.txt");
         }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Device.Gpio;
 using System.Linq;
 using System.Net.Http;
+using GalmeRia.Driver.Service.Ads1115;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
@@ -42,6 +43,7 @@ namespace GalmeRia.Driver.Tests
 
         public void Dispose()
         {
+            Get<IAds1115Device>().Stop();
             Client.Dispose();
             Host.Dispose();
         }

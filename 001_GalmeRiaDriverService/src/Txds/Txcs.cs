@@ -183,8 +183,8 @@ namespace GalmeRia.Driver.Service.Txds
 		private void StartModule()
 		{
 			RunStep(_operationModel.StartSteps);
-			_mediaPlayer.RunProcessMusic();
 			_operationModel.TransmissionStep = TransmissionStep.Running;
+			_mediaPlayer.RunProcessMusic();
 		}
 		private void StopModule()
 		{
