@@ -12,10 +12,7 @@ namespace Unosquare.RaspberryIO.Peripherals
     {
         public ADS1115(byte address)
         {
-            Address = address;
         }
-
-        public byte Address { get; }
 
         public AdsGaint Gain { get; set; }
 
