@@ -47,6 +47,17 @@ namespace GalmeRia.Driver.Tests
         }
 
         [Fact]
+        public async Task DeviceEndpointsRefuseACallerWithoutTheKey()
+        {
+            using var client = new HttpClient { BaseAddress = _service.Client.BaseAddress };
+            Assert.Equal(HttpStatusCode.Unauthorized, (await client.PostAsync("/api/Device/Mcp4725_Write?Voltage=2.5", null)).StatusCode);
+            client.DefaultRequestHeaders.Add("ApiKey", "other-key");
+            Assert.Equal(HttpStatusCode.Unauthorized, (await client.DeleteAsync("/api/Device/TXCS_Stop")).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/health")).StatusCode);
+            Assert.Empty(_service.Log.I2cWrites);
+        }
+
+        [Fact]
         public async Task Ad9833WriteSendsShapeAndFrequencyWordsAndSetsTheShapePin()
         {
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/Device/Ad9833_Write?Shape=Triangle&Frequency=500")).StatusCode);

@@ -26,13 +26,14 @@ namespace GalmeRia.Driver.Tests
 
         public ServiceHost(Action<IServiceCollection> configureServices, params string[] args)
         {
-            Host = StandInHost.Program.CreateHostBuilder(args.Append("--urls=http://127.0.0.1:0").ToArray())
+            Host = StandInHost.Program.CreateHostBuilder(args.Append("--urls=http://127.0.0.1:0").Append("--DeviceSettings:ClientSettings:ApiKey=test-key").ToArray())
                 .ConfigureLogging(logging => logging.AddProvider(Log).AddFilter<LogCapture>(null, LogLevel.Debug))
                 .ConfigureServices(configureServices)
                 .Build();
             Host.Start();
             var address = Host.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
             Client = new HttpClient { BaseAddress = new Uri(address) };
+            Client.DefaultRequestHeaders.Add("ApiKey", "test-key");
         }
 
         public ServiceHost(params string[] args) : this(_ => { }, args)

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Security;
+using System.Security.Cryptography;
+using System.Text;
 using GalmeRia.Driver.Service.Ads1115;
 using GalmeRia.Driver.Service.Ads1115.Imp;
 using GalmeRia.Driver.Service.Mcp4725;
@@ -14,6 +16,7 @@ using GalmeRia.Driver.Service.Utilities;
 using GalmeRia.Driver.Service.Utilities.Imp;
 using GalmeRia.Driver.Settings;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
@@ -69,6 +72,12 @@ namespace GalmeRia.Driver.Management
                         Name = "Example Lisans",
                         Url = new System.Uri("https://company.example/license")
                     }
+                });
+
+                options.AddSecurityDefinition("ApiKey", new OpenApiSecurityScheme { Type = SecuritySchemeType.ApiKey, In = ParameterLocation.Header, Name = "ApiKey" });
+                options.AddSecurityRequirement(new OpenApiSecurityRequirement
+                {
+                    { new OpenApiSecurityScheme { Reference = new OpenApiReference { Type = ReferenceType.SecurityScheme, Id = "ApiKey" } }, new string[0] }
                 });
 
                 string xmlFileName = Assembly.GetExecutingAssembly().GetName().Name + ".xml";
@@ -131,6 +140,18 @@ namespace GalmeRia.Driver.Management
                         .AllowAnyOrigin()
                         .AllowAnyMethod()
                         .AllowAnyHeader());
+            app.Use(async (context, next) =>
+            {
+                // The device endpoints answer only a caller that sends the configured key in the ApiKey header.
+                var apiKey = context.RequestServices.GetRequiredService<IOptions<DeviceSettings>>().Value.ClientSettings?.ApiKey;
+                if (context.Request.Path.StartsWithSegments("/api") && (string.IsNullOrEmpty(apiKey) ||
+                    !CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(context.Request.Headers["ApiKey"].ToString()), Encoding.UTF8.GetBytes(apiKey))))
+                {
+                    context.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                    return;
+                }
+                await next();
+            });
             app.UseAuthorization();
             app.UseEndpoints(endpoints =>
             {

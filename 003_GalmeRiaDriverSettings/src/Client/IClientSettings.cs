@@ -6,5 +6,6 @@ namespace GalmeRia.Driver.Settings.Client
     public interface IClientSettings
     {
         string DeviceId { get; set; }
+        string ApiKey { get; set; }
     }
 }
