@@ -83,7 +83,7 @@ namespace GalmeRia.Driver.Tests
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/Device/Mcp4725_Write?Voltage=2.5")).StatusCode);
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/Device/Mcp4725_Write?Voltage=5.1")).StatusCode);
 
-            Assert.Equal(new[] { "07F0" }, _service.Log.I2cWrites);
+            Assert.Equal(new[] { "4007F0" }, _service.Log.I2cWrites);
         }
 
         [Fact]

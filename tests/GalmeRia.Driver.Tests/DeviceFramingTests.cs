@@ -44,7 +44,7 @@ namespace GalmeRia.Driver.Tests
             Assert.True(device.Write(2.5, out _));
             Assert.True(device.Write(7, out _));
 
-            Assert.Equal(new[] { "07F0", "0FF0" }, _log.I2cWrites);
+            Assert.Equal(new[] { "4007F0", "400FF0" }, _log.I2cWrites);
         }
     }
 }

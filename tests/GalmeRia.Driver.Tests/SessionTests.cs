@@ -97,7 +97,7 @@ namespace GalmeRia.Driver.Tests
             Start(10).Get<ITdcs>().Write(new TdcsOperationModel { Voltage = 1, ElectrodNumber = "1,3", TimeMinute = 0, StartType = TransmissionType.Linear, StopType = TransmissionType.Linear, StopUrl = StopUrl });
 
             AssertStopRequest(await StopRequest());
-            var codes = _service.Log.I2cWrites.Select(p => Convert.ToInt32(p, 16) >> 4).ToList();
+            var codes = _service.Log.I2cWrites.Select(p => Convert.ToInt32(p, 16) >> 4 & 0xFFF).ToList();
             var up = codes.Take(15).ToList();
             Assert.Equal(30, codes.Count);
             Assert.Equal(0, up.First());

@@ -33,9 +33,9 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
         {
             int avalue = (int)(voltage / (_settigns.Value.Mcp4725Settings.MaxVoltage / _settigns.Value.Mcp4725Settings.MaxValue));
 
-            // Splits the 12-bit code into two bytes: the high 8 bits first, then the low 4 bits in
-            // the upper nibble.
-            byte[] buffer = new byte[] { (byte)((avalue >> 4) & 0xFF), (byte)((avalue << 4) & 0xFF) };
+            // The write DAC register command (0x40), then the 12-bit code in two bytes: the high 8
+            // bits first, then the low 4 bits in the upper nibble.
+            byte[] buffer = new byte[] { 0x40, (byte)((avalue >> 4) & 0xFF), (byte)((avalue << 4) & 0xFF) };
 
             _device.Write(buffer);
         }
