@@ -62,7 +62,7 @@ namespace GalmeRia.Driver.Tests
         {
             Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Post, "/api/Device/Ad9833_Write?Shape=Triangle&Frequency=500")).StatusCode);
 
-            Assert.Equal(new long[] { 0x2000, 0x4000 | 5368, 0x4000, 0x2002 }, _service.Log.Words(24).TakeLast(4));
+            Assert.Equal(new long[] { 0x2000, 0x4000 | 5368, 0x4000, 0x2002 }, _service.Log.Words(24));
             Assert.Equal(PinValue.High, _service.Get<GpioController>().Read(17));
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/Device/Ad9833_Write?Shape=Triangle&Frequency=1001")).StatusCode);
             Assert.Equal(HttpStatusCode.BadRequest, (await Send(HttpMethod.Post, "/api/Device/Ad9833_Write?Shape=Circle&Frequency=500")).StatusCode);

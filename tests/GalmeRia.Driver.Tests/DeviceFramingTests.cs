@@ -33,7 +33,7 @@ namespace GalmeRia.Driver.Tests
             Assert.True(device.Write(100, Shape.Sinus, 1000, false, out _));
 
             Assert.Equal(new long[] { 0x1164 }, _log.Words(26));
-            Assert.Equal(new long[] { 0x2000, 0x4000 | 10737, 0x4000, 0x2000 }, _log.Words(24).TakeLast(4));
+            Assert.Equal(new long[] { 0x2000, 0x4000 | 10737, 0x4000, 0x2000 }, _log.Words(24));
         }
 
         [Fact]

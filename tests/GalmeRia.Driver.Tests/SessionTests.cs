@@ -123,9 +123,10 @@ namespace GalmeRia.Driver.Tests
             Start(10).Get<ITacs>().Write(new TacsOperationModel { Gain = 2, Shape = Shape.Triangle, Frequency = 500, ElectrodNumber = "2", TimeMinute = 0, StartType = TransmissionType.Linear, StopType = TransmissionType.Linear, StopUrl = StopUrl });
 
             AssertStopRequest(await StopRequest());
-            var writes = _service.Log.Words(24).Chunk(5).ToList();
-            Assert.Equal(new long[] { 0, 1, 2, 2, 1, 0 }, writes.Select(p => p[0] - 0x1100));
-            Assert.All(writes, p => Assert.Equal(new long[] { 0x2000, 0x4000 | 5368, 0x4000, 0x2002 }, p.Skip(1)));
+            var writes = _service.Log.Words(24).Chunk(4).ToList();
+            Assert.Equal(new long[] { 0, 1, 2, 2, 1, 0 }, _service.Log.Words(26).Select(p => p - 0x1100));
+            Assert.Equal(6, writes.Count);
+            Assert.All(writes, p => Assert.Equal(new long[] { 0x2000, 0x4000 | 5368, 0x4000, 0x2002 }, p));
 
             Assert.Contains((6, PinValue.High), _service.Log.PinWrites);
             var gpio = _service.Get<GpioController>();

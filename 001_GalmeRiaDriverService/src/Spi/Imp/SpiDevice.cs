@@ -129,8 +129,9 @@ namespace GalmeRia.Driver.Service.Spi.Imp
         private int EnablePin;
         private int DisablePin;
         /// <summary>
-        /// Selects one chip by leaving its enable high (idle) and driving the other chip's enable
-        /// low; clock and data start low. Must run before SendData, which uses EnablePin.
+        /// Readies one chip by leaving its enable high (idle) and holding the other chip's active-low
+        /// enable high, so that only the first takes the words; clock and data start low. Must run
+        /// before SendData, which uses EnablePin.
         /// </summary>
         internal void SetChipPin(int enablePin, int disablePin)
         {
@@ -143,7 +144,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
             SetPinMode(_settigns.Value.SpiSettings.SerialDataPin, PinMode.Output);
 
             SetPinValue(_settigns.Value.SpiSettings.SerialClockPin, false);
-            SetPinValue(DisablePin, false);
+            SetPinValue(DisablePin, true);
             SetPinValue(EnablePin, true);
             SetPinValue(_settigns.Value.SpiSettings.SerialDataPin, false);
         }
