@@ -79,9 +79,9 @@ namespace GalmeRia.Driver.Tests
             return head;
         }
 
-        private void AssertStopRequest(string head)
+        private void AssertStopRequest(string head, int session = 7)
         {
-            Assert.StartsWith("DELETE /sessions/7 ", head);
+            Assert.StartsWith($"DELETE /sessions/{session} ", head);
             Assert.Contains("DeviceId: device-1\r\n", head);
         }
 
@@ -152,6 +152,26 @@ namespace GalmeRia.Driver.Tests
             Assert.Equal("Stop", _player.Played.Last());
             await Task.Delay(500);
             Assert.Equal(written, service.Log.I2cWrites.Count);
+        }
+
+        [Fact]
+        public async Task WriteDuringASessionEndsItThenRunsTheNewOne()
+        {
+            var tdcs = Start(10).Get<ITdcs>();
+            tdcs.Write(new TdcsOperationModel { Voltage = 1, ElectrodNumber = "1", TimeMinute = 1, StartType = TransmissionType.Linear, StopType = TransmissionType.Linear, StopUrl = StopUrl });
+            await Task.Delay(500);
+            var firstStop = StopRequest();
+
+            await Task.Run(() => tdcs.Write(new TdcsOperationModel { Voltage = 2, ElectrodNumber = "2", TimeMinute = 1, StartType = TransmissionType.Linear, StopType = TransmissionType.Linear, StopUrl = StopUrl.Replace("/sessions/7", "/sessions/8") }));
+
+            AssertStopRequest(await firstStop);
+            await Task.Delay(1000);
+            Assert.Equal(TransmissionStep.Running, _service.Get<ITaskSchedular>().OperationModel.TransmissionStep);
+            var gpio = _service.Get<GpioController>();
+            Assert.Equal(new[] { PinValue.Low, PinValue.High }, new[] { gpio.Read(5), gpio.Read(6) });
+            var secondStop = StopRequest();
+            await _service.Client.DeleteAsync("/api/Device/TXCS_Stop");
+            AssertStopRequest(await secondStop, 8);
         }
 
         [Fact]

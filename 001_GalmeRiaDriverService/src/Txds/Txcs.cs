@@ -46,7 +46,7 @@ namespace GalmeRia.Driver.Service.Txds
 		{
 			if (_taskSchedular.IsStart)
 			{
-				Stop();
+				_taskSchedular.Stop();
 			}
 
 			_operationModel.TimespanToStopping = TimeSpan.FromSeconds(0);
