@@ -47,7 +47,7 @@ namespace GalmeRia.Driver.Tests
 
         private string StopUrl => $"http://127.0.0.1:{((IPEndPoint)_listener.LocalEndpoint).Port}/sessions/7";
 
-        private ServiceHost Start(int stepSleep)
+        private ServiceHost Start(int stepSleep, params string[] settings)
         {
             var args = new[] { "Start", "Process", "Stop" }.Select(cue =>
             {
@@ -57,7 +57,7 @@ namespace GalmeRia.Driver.Tests
             {
                 $"--DeviceSettings:Mcp4725Settings:StepIncrementSleep={stepSleep}",
                 $"--DeviceSettings:SpiSettings:StepIncrementSleep={stepSleep}"
-            });
+            }).Concat(settings);
             return _service = new ServiceHost(services => services.AddSingleton<IPlayer>(_player), args.ToArray());
         }
 
@@ -132,6 +132,18 @@ namespace GalmeRia.Driver.Tests
             var gpio = _service.Get<GpioController>();
             Assert.Equal(new[] { PinValue.Low, PinValue.High }, new[] { gpio.Read(6), gpio.Read(17) });
             Assert.Equal((4096.0, 4096 / 32767.0), await CalculateResult());
+        }
+
+        [Fact]
+        public async Task TacsWriteScalesTheGainByTheShapesMultiplier()
+        {
+            var service = Start(10, "--DeviceSettings:CalculateSettings:Tacs:Triangle:StrengthRequestMultiplier=1.5");
+            Assert.Equal(HttpStatusCode.OK, (await service.Client.PostAsync($"/api/Device/TACS_Write?Gain=2&Shape=Triangle&Frequency=500&StopUrl={StopUrl}", null)).StatusCode);
+
+            Assert.Equal(3, ((ITacsOperationModel)service.Get<ITaskSchedular>().OperationModel).Gain);
+            var stopRequest = StopRequest();
+            await service.Client.DeleteAsync("/api/Device/TXCS_Stop");
+            AssertStopRequest(await stopRequest);
         }
 
         [Fact]

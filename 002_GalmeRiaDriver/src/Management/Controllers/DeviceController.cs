@@ -159,7 +159,7 @@ namespace GalmeRia.Driver.Management.Controllers
             {
                 Shape = request.Shape,
                 Frequency = request.Frequency,
-                Gain = (byte)System.Math.Min(255.000, (int)deviceSettings.Value.CalculateSettings.Tacs[request.Shape].StrengthRequestMultiplier * request.Gain),
+                Gain = (byte)System.Math.Min(255.000, (int)(deviceSettings.Value.CalculateSettings.Tacs[request.Shape].StrengthRequestMultiplier * request.Gain)),
                 ElectrodNumber = request.ElectrodNumber,
                 TimeMinute = request.TimeMinute,
                 StartType = request.StartType,
