@@ -122,7 +122,7 @@ namespace GalmeRia.Driver.Management.Controllers
             if (operationModel != null)
             {
                 response.Strength = deviceSettings.Value.CalculateSettings.Tdcs.Strength * r.Channel1;
-                response.Resistance = deviceSettings.Value.CalculateSettings.Tdcs.Resistance * (r.Channel0 / r.Channel1);
+                response.Resistance = r.Channel1 == 0 ? 0 : deviceSettings.Value.CalculateSettings.Tdcs.Resistance * (r.Channel0 / r.Channel1);
             }
             else
             {
@@ -130,7 +130,7 @@ namespace GalmeRia.Driver.Management.Controllers
                 if (operationModel1 != null)
                 {
                     response.Strength = deviceSettings.Value.CalculateSettings.Tacs[operationModel1.Shape].Strength * r.Channel3;
-                    response.Resistance = deviceSettings.Value.CalculateSettings.Tacs[operationModel1.Shape].Resistance * (r.Channel2 / r.Channel3);
+                    response.Resistance = r.Channel3 == 0 ? 0 : deviceSettings.Value.CalculateSettings.Tacs[operationModel1.Shape].Resistance * (r.Channel2 / r.Channel3);
                 }
             }
             return Ok(response);
