@@ -216,7 +216,10 @@ namespace GalmeRia.Driver.Service.Txds
 				{
 					_operationModel.CurrentValue = RunStep(_device, step);
 				}
-				catch { }
+				catch (Exception ex)
+				{
+					_logger.LogError("TXCS was error for running to step. [Message]" + ex.Message);
+				}
 				finally
 				{				
 					Thread.Sleep(_operationDeviceSettings.StepIncrementSleep);
