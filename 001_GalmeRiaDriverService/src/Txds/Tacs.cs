@@ -49,6 +49,7 @@ namespace GalmeRia.Driver.Service.Txds
             if (!device.Write(value, _operationModel.Shape, _operationModel.Frequency, _operationModel.SetTacsShapeSettings, out message))
             {
                 _logger.LogError(message);
+                return _operationModel.CurrentValue;
             }
 
             return value;

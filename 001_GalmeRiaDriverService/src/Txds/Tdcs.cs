@@ -47,6 +47,7 @@ namespace GalmeRia.Driver.Service.Txds
             if (!_device.Write(value, out message))
             {
                 _logger.LogError(message);
+                return _operationModel.CurrentValue;
             }
 
             return value;
