@@ -30,6 +30,7 @@ namespace GalmeRia.Driver.Service.Utilities.Imp
                 StopCallback = stopCallback;
 
                 TokenSource = new CancellationTokenSource();
+                Timer?.Dispose();
                 Timer = new Timer(Run, null, period, period);
             }
         }
