@@ -140,10 +140,10 @@ namespace GalmeRia.Driver.Management
                         .AllowAnyOrigin()
                         .AllowAnyMethod()
                         .AllowAnyHeader());
+            // The device endpoints answer only a caller that sends the configured key in the ApiKey header.
+            var apiKey = app.ApplicationServices.GetRequiredService<IOptions<DeviceSettings>>().Value.ClientSettings?.ApiKey;
             app.Use(async (context, next) =>
             {
-                // The device endpoints answer only a caller that sends the configured key in the ApiKey header.
-                var apiKey = context.RequestServices.GetRequiredService<IOptions<DeviceSettings>>().Value.ClientSettings?.ApiKey;
                 if (context.Request.Path.StartsWithSegments("/api") && (string.IsNullOrEmpty(apiKey) ||
                     !CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(context.Request.Headers["ApiKey"].ToString()), Encoding.UTF8.GetBytes(apiKey))))
                 {
