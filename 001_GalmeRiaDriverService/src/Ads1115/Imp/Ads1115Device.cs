@@ -21,12 +21,12 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
         private bool IsReading;
 
         private readonly ILogger<Ads1115Device> _logger;
-        private readonly IOptions<DeviceSettings> _settigns;
+        private readonly IOptions<DeviceSettings> _settings;
         private readonly ITaskSchedular _taskSchedular;
-        public Ads1115Device(ILogger<Ads1115Device> logger, IOptions<DeviceSettings> settigns, ADS1115 device, ITaskSchedular taskSchedular)
+        public Ads1115Device(ILogger<Ads1115Device> logger, IOptions<DeviceSettings> settings, ADS1115 device, ITaskSchedular taskSchedular)
         {
             _logger = logger;
-            _settigns = settigns;
+            _settings = settings;
             _device = device;
             _taskSchedular = taskSchedular;
         }
@@ -47,7 +47,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
         {
             try
             {
-                if (_result.LastReadTime > DateTime.Now.Subtract(TimeSpan.FromMilliseconds(_settigns.Value.Ads1115Settings.ReadPeriodMilliSecond + 1000)) || _result.LastErrorTime > DateTime.Now.Subtract(TimeSpan.FromMilliseconds(_settigns.Value.Ads1115Settings.ReadPeriodMilliSecond + 1000)))
+                if (_result.LastReadTime > DateTime.Now.Subtract(TimeSpan.FromMilliseconds(_settings.Value.Ads1115Settings.ReadPeriodMilliSecond + 1000)) || _result.LastErrorTime > DateTime.Now.Subtract(TimeSpan.FromMilliseconds(_settings.Value.Ads1115Settings.ReadPeriodMilliSecond + 1000)))
                 {
                     return true;
                 }
@@ -71,7 +71,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
                 }
 
                 // The first read happens after one period, not right away.
-                Timer = new Timer(ReadChannels, null, _settigns.Value.Ads1115Settings.ReadPeriodMilliSecond, _settigns.Value.Ads1115Settings.ReadPeriodMilliSecond);
+                Timer = new Timer(ReadChannels, null, _settings.Value.Ads1115Settings.ReadPeriodMilliSecond, _settings.Value.Ads1115Settings.ReadPeriodMilliSecond);
             }
             catch (Exception e)
             {
@@ -122,19 +122,19 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
             try
             {
                 // Channels not selected keep their last value.
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel0))
+                if (_settings.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel0))
                 {
                     _result.Channel0 = ToVoltage(_device.ReadChannel(0));
                 }
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel1))
+                if (_settings.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel1))
                 {
                     _result.Channel1 = ToVoltage(_device.ReadChannel(1));
                 }
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel2))
+                if (_settings.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel2))
                 {
                     _result.Channel2 = ToVoltage(_device.ReadChannel(2));
                 }
-                if (_settigns.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel3))
+                if (_settings.Value.Ads1115Settings.ReadChannel.HasFlag(Channels.Channel3))
                 {
                     _result.Channel3 = ToVoltage(_device.ReadChannel(3));
                 }
@@ -161,7 +161,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
         /// </summary>
         private double ToVoltage(double value)
         {
-            return _settigns.Value.Ads1115Settings.MaxValue * value / 32767;
+            return _settings.Value.Ads1115Settings.MaxValue * value / 32767;
         }
     }
 }

@@ -15,12 +15,12 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
         private readonly I2cDevice _device;
         private readonly GpioController _gpioController;
         private readonly ILogger<Mcp4725Device> _logger;
-        private readonly IOptions<DeviceSettings> _settigns;
+        private readonly IOptions<DeviceSettings> _settings;
 
-        public Mcp4725Device(ILogger<Mcp4725Device> logger, IOptions<DeviceSettings> settigns, I2cDevice device, GpioController gpioController)
+        public Mcp4725Device(ILogger<Mcp4725Device> logger, IOptions<DeviceSettings> settings, I2cDevice device, GpioController gpioController)
         {
             _logger = logger;
-            _settigns = settigns;
+            _settings = settings;
             _device = device;
             _gpioController = gpioController;
         }
@@ -31,7 +31,7 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
         /// </summary>
         private void SetVoltage(double voltage)
         {
-            int avalue = (int)(voltage / (_settigns.Value.Mcp4725Settings.MaxVoltage / _settigns.Value.Mcp4725Settings.MaxValue));
+            int avalue = (int)(voltage / (_settings.Value.Mcp4725Settings.MaxVoltage / _settings.Value.Mcp4725Settings.MaxValue));
 
             // The write DAC register command (0x40), then the 12-bit code in two bytes: the high 8
             // bits first, then the low 4 bits in the upper nibble.
@@ -78,11 +78,11 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
         public bool Write(double voltage, out string errorMessage)
         {
             errorMessage = "";
-            voltage = Math.Min(voltage, _settigns.Value.Mcp4725Settings.MaxVoltage);
+            voltage = Math.Min(voltage, _settings.Value.Mcp4725Settings.MaxVoltage);
 
             try
             {
-                SetVoltage(Math.Min(voltage, _settigns.Value.Mcp4725Settings.MaxVoltage));
+                SetVoltage(Math.Min(voltage, _settings.Value.Mcp4725Settings.MaxVoltage));
             }
             catch (Exception e)
             {
@@ -99,13 +99,13 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
         /// </summary>
         public void EnableModule()
         {
-            SetPinMode(_settigns.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, PinMode.Output);
-            SetPinValue(_settigns.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, _settigns.Value.RasPiSettings.TdcsTacsPinSettings.TdcsModule);
+            SetPinMode(_settings.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, PinMode.Output);
+            SetPinValue(_settings.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, _settings.Value.RasPiSettings.TdcsTacsPinSettings.TdcsModule);
         }
 
         public void SetDisableAllElectrods()
         {
-            foreach (var electrod in _settigns.Value.RasPiSettings.ElectrodPins)
+            foreach (var electrod in _settings.Value.RasPiSettings.ElectrodPins)
             {
                 SetPinMode(electrod.Value, PinMode.Output);
                 SetPinValue(electrod.Value, false);
@@ -114,7 +114,7 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
 
         public void SetEnableElectrods(System.Collections.Generic.List<string> electrods)
         {
-            foreach (var electrod in _settigns.Value.RasPiSettings.ElectrodPins)
+            foreach (var electrod in _settings.Value.RasPiSettings.ElectrodPins)
             {
                 if (electrods.Contains(electrod.Key))
                 {

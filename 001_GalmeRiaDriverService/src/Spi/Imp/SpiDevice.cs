@@ -33,12 +33,12 @@ namespace GalmeRia.Driver.Service.Spi.Imp
 
         internal GpioController _device;
         internal readonly ILogger<SpiDevice> _logger;
-        internal readonly IOptions<DeviceSettings> _settigns;
+        internal readonly IOptions<DeviceSettings> _settings;
 
-        public SpiDevice(ILogger<SpiDevice> logger, IOptions<DeviceSettings> settigns, GpioController gpioController)
+        public SpiDevice(ILogger<SpiDevice> logger, IOptions<DeviceSettings> settings, GpioController gpioController)
         {
             _logger = logger;
-            _settigns = settigns;
+            _settings = settings;
             _device = gpioController;
         }
 
@@ -110,8 +110,8 @@ namespace GalmeRia.Driver.Service.Spi.Imp
         {
             for (int i = 0; i < 16; i++)
             {
-                SetPinValue(_settigns.Value.SpiSettings.SerialDataPin, Convert.ToBoolean((data >> (15 - i)) & 0x1));
-                PulsePinValueLow(_settigns.Value.SpiSettings.SerialClockPin);
+                SetPinValue(_settings.Value.SpiSettings.SerialDataPin, Convert.ToBoolean((data >> (15 - i)) & 0x1));
+                PulsePinValueLow(_settings.Value.SpiSettings.SerialClockPin);
             }
         }
 
@@ -138,21 +138,21 @@ namespace GalmeRia.Driver.Service.Spi.Imp
             EnablePin = enablePin;
             DisablePin = disablePin;
 
-            SetPinMode(_settigns.Value.SpiSettings.SerialClockPin, PinMode.Output);
+            SetPinMode(_settings.Value.SpiSettings.SerialClockPin, PinMode.Output);
             SetPinMode(EnablePin, PinMode.Output);
             SetPinMode(DisablePin, PinMode.Output);
-            SetPinMode(_settigns.Value.SpiSettings.SerialDataPin, PinMode.Output);
+            SetPinMode(_settings.Value.SpiSettings.SerialDataPin, PinMode.Output);
 
-            SetPinValue(_settigns.Value.SpiSettings.SerialClockPin, false);
+            SetPinValue(_settings.Value.SpiSettings.SerialClockPin, false);
             SetPinValue(DisablePin, true);
             SetPinValue(EnablePin, true);
-            SetPinValue(_settigns.Value.SpiSettings.SerialDataPin, false);
+            SetPinValue(_settings.Value.SpiSettings.SerialDataPin, false);
         }
 
         private void SetTacsShapeSettings(Shape shape)
         {
-            SetPinMode(_settigns.Value.RasPiSettings.TacsSettings.GpIOpin, PinMode.Output);
-            SetPinValue(_settigns.Value.RasPiSettings.TacsSettings.GpIOpin, _settigns.Value.RasPiSettings.TacsSettings.ShapeSettings[shape]);
+            SetPinMode(_settings.Value.RasPiSettings.TacsSettings.GpIOpin, PinMode.Output);
+            SetPinValue(_settings.Value.RasPiSettings.TacsSettings.GpIOpin, _settings.Value.RasPiSettings.TacsSettings.ShapeSettings[shape]);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
                     SetTacsShapeSettings(shape);
                 }
 
-                SetChipPin(_settigns.Value.SpiSettings.Ad9833EnablePin, _settigns.Value.SpiSettings.Mcp41010EnablePin);
+                SetChipPin(_settings.Value.SpiSettings.Ad9833EnablePin, _settings.Value.SpiSettings.Mcp41010EnablePin);
                 SendData(FlagB28);
                 SendData(FlagFrequency | freqlow);
                 SendData(FlagFrequency | freqhigh);
@@ -190,7 +190,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
         {
             lock (LockObject)
             {
-                SetChipPin(_settigns.Value.SpiSettings.Mcp41010EnablePin, _settigns.Value.SpiSettings.Ad9833EnablePin);
+                SetChipPin(_settings.Value.SpiSettings.Mcp41010EnablePin, _settings.Value.SpiSettings.Ad9833EnablePin);
                 SendData(0x1100 + gain);
             }
         }
@@ -259,8 +259,8 @@ namespace GalmeRia.Driver.Service.Spi.Imp
         /// </summary>
         public void EnableModule()
         {
-            SetPinMode(_settigns.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, PinMode.Output);
-            SetPinValue(_settigns.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, _settigns.Value.RasPiSettings.TdcsTacsPinSettings.TacsModule);
+            SetPinMode(_settings.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, PinMode.Output);
+            SetPinValue(_settings.Value.RasPiSettings.TdcsTacsPinSettings.GpIOpin, _settings.Value.RasPiSettings.TdcsTacsPinSettings.TacsModule);
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
         /// </summary>
         public void SetDisableAllElectrods()
         {
-            foreach (var electrod in _settigns.Value.RasPiSettings.ElectrodPins)
+            foreach (var electrod in _settings.Value.RasPiSettings.ElectrodPins)
             {
                 SetPinMode(electrod.Value, PinMode.Output);
                 SetPinValue(electrod.Value, false);
@@ -281,7 +281,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
         /// </summary>
         public void SetEnableElectrods(System.Collections.Generic.List<string> electrods)
         {
-            foreach (var electrod in _settigns.Value.RasPiSettings.ElectrodPins)
+            foreach (var electrod in _settings.Value.RasPiSettings.ElectrodPins)
             {
                 if (electrods.Contains(electrod.Key))
                 {
