@@ -193,7 +193,7 @@ namespace GalmeRia.Driver.Service.Txds
 		}
 		private void RunModule()
 		{
-			if (_operationModel.MaxDesiredValueSetted)
+			if (_operationModel.BelowDesiredValue)
 			{
 				RunModule(_device, _operationModel.DesiredValue);
 			}

@@ -29,7 +29,7 @@ namespace GalmeRia.Driver.Service.Txds.Model
 
         string StopUrl { get; set; }
 
-        bool MaxDesiredValueSetted { get; }
+        bool BelowDesiredValue { get; }
     }
 
     /// <summary>

@@ -21,6 +21,6 @@ namespace GalmeRia.Driver.Service.Txds.Model
         public TransmissionType StopType { get; set; }
         public double ExponantialPower { get; set; }
         public string StopUrl { get; set; }
-        public bool MaxDesiredValueSetted { get => CurrentValue < DesiredValue; }
+        public bool BelowDesiredValue { get => CurrentValue < DesiredValue; }
     }
 }
