@@ -5,6 +5,7 @@ using GalmeRia.Driver.Service.Txds;
 using GalmeRia.Driver.Service.Txds.Model;
 using GalmeRia.Driver.Service.Utilities;
 using GalmeRia.Driver.Settings;
+using GalmeRia.Driver.Settings.Spi;
 using GalmeRia.Driver.WebApi.Models.Requests;
 using GalmeRia.Driver.WebApi.Models.Responses;
 using Microsoft.AspNetCore.Mvc;
@@ -29,7 +30,7 @@ namespace GalmeRia.Driver.Management.Controllers
         private readonly ITaskSchedular taskSchedular;
         private readonly IOptions<DeviceSettings> deviceSettings;
         private static byte LastGain = 100;
-        private static GalmeRia.Driver.Settings.Spi.Shape LastShape = GalmeRia.Driver.Settings.Spi.Shape.Sinus;
+        private static Shape LastShape = Shape.Sinus;
         private static int LastFrequency = 1000;
 
         public DeviceController(ILogger<DeviceController> logger,
@@ -92,7 +93,7 @@ namespace GalmeRia.Driver.Management.Controllers
 
         [HttpGet(Name = "Ads1115_Result")]
         [ProducesResponseType((int)(HttpStatusCode.OK))]
-        public ActionResult<Service.Ads1115.Ads1115DeviceResult> Ads1115_Result()
+        public ActionResult<Ads1115DeviceResult> Ads1115_Result()
         {
             if (!ads1115Device.IsValidRead())
             {
@@ -110,7 +111,7 @@ namespace GalmeRia.Driver.Management.Controllers
                 ads1115Device.Start();
                 Thread.Sleep(1000);
             }
-            var r = ads1115Device.Result.Clone() as Ads1115DeviceResult;
+            var r = ads1115Device.Result;
             var response = new Ads1115_CalculateResultResponse()
             {
                 LastErrorTime = r.LastErrorTime,
@@ -118,19 +119,19 @@ namespace GalmeRia.Driver.Management.Controllers
                 LastStatus = r.LastStatus,
                 ProcessStatus = r.ProcessStatus
             };
-            var operationModel = taskSchedular.OperationModel as Service.Txds.Model.ITdcsOperationModel;
-            if (operationModel != null)
+            var tdcsOperationModel = taskSchedular.OperationModel as ITdcsOperationModel;
+            if (tdcsOperationModel != null)
             {
                 response.Strength = deviceSettings.Value.CalculateSettings.Tdcs.Strength * r.Channel1;
                 response.Resistance = r.Channel1 == 0 ? 0 : deviceSettings.Value.CalculateSettings.Tdcs.Resistance * (r.Channel0 / r.Channel1);
             }
             else
             {
-                var operationModel1 = taskSchedular.OperationModel as Service.Txds.Model.ITacsOperationModel;
-                if (operationModel1 != null)
+                var tacsOperationModel = taskSchedular.OperationModel as ITacsOperationModel;
+                if (tacsOperationModel != null)
                 {
-                    response.Strength = deviceSettings.Value.CalculateSettings.Tacs[operationModel1.Shape].Strength * r.Channel3;
-                    response.Resistance = r.Channel3 == 0 ? 0 : deviceSettings.Value.CalculateSettings.Tacs[operationModel1.Shape].Resistance * (r.Channel2 / r.Channel3);
+                    response.Strength = deviceSettings.Value.CalculateSettings.Tacs[tacsOperationModel.Shape].Strength * r.Channel3;
+                    response.Resistance = r.Channel3 == 0 ? 0 : deviceSettings.Value.CalculateSettings.Tacs[tacsOperationModel.Shape].Resistance * (r.Channel2 / r.Channel3);
                 }
             }
             return Ok(response);
@@ -155,7 +156,7 @@ namespace GalmeRia.Driver.Management.Controllers
         [HttpPost(Name = "TACS_Write")]
         public IActionResult TACS_Write([FromQuery] TacsWriteRequest request)
         {
-            var response = new TacsOperationModel()
+            var operationModel = new TacsOperationModel()
             {
                 Shape = request.Shape,
                 Frequency = request.Frequency,
@@ -167,7 +168,7 @@ namespace GalmeRia.Driver.Management.Controllers
                 ExponantialPower = request.ExponantialPower,
                 StopUrl = request.StopUrl,
             };
-            tacsDevice.Write(response);
+            tacsDevice.Write(operationModel);
             return Ok();
         }
         /// <summary>
@@ -176,7 +177,7 @@ namespace GalmeRia.Driver.Management.Controllers
         [HttpPost(Name = "TDCS_Write")]
         public IActionResult TDCS_Write([FromQuery] TdcsWriteRequest request)
         {
-            var response = new TdcsOperationModel()
+            var operationModel = new TdcsOperationModel()
             {
                 Voltage = deviceSettings.Value.CalculateSettings.Tdcs.StrengthRequestMultiplier * request.Voltage,
                 ElectrodNumber = request.ElectrodNumber,
@@ -186,7 +187,7 @@ namespace GalmeRia.Driver.Management.Controllers
                 ExponantialPower = request.ExponantialPower,
                 StopUrl = request.StopUrl,
             };
-            tdcsDevice.Write(response);
+            tdcsDevice.Write(operationModel);
             return Ok();
         }
 
