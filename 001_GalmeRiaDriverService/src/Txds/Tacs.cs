@@ -31,8 +31,7 @@ namespace GalmeRia.Driver.Service.Txds
         }
         protected override void RunModule(ISpiDevice device, byte desiredValue)
         {
-            string message = "";
-            if (!_device.Write(desiredValue, _operationModel.Shape, _operationModel.Frequency, _operationModel.SetTacsShapeSettings, out message))
+            if (!_device.Write(desiredValue, _operationModel.Shape, _operationModel.Frequency, _operationModel.SetTacsShapeSettings, out var message))
             {
                 _logger.LogError(message);
             }
@@ -44,9 +43,8 @@ namespace GalmeRia.Driver.Service.Txds
         }
         protected override byte RunStep(ISpiDevice device, byte step)
         {
-            var message = "";
             var value = Math.Min(step, _operationModel.Gain);
-            if (!device.Write(value, _operationModel.Shape, _operationModel.Frequency, _operationModel.SetTacsShapeSettings, out message))
+            if (!device.Write(value, _operationModel.Shape, _operationModel.Frequency, _operationModel.SetTacsShapeSettings, out var message))
             {
                 _logger.LogError(message);
                 return _operationModel.CurrentValue;

@@ -30,8 +30,7 @@ namespace GalmeRia.Driver.Service.Txds
         }
         protected override void RunModule(IMcp4725Device device, double desiredValue)
         {
-            var message = "";
-            if (!_device.Write(desiredValue, out message))
+            if (!_device.Write(desiredValue, out var message))
             {
                 _logger.LogError(message);
             }
@@ -42,9 +41,8 @@ namespace GalmeRia.Driver.Service.Txds
         }
         protected override double RunStep(IMcp4725Device device, double step)
         {
-            var message = "";
             var value = Math.Min(step, _operationModel.Voltage);
-            if (!_device.Write(value, out message))
+            if (!_device.Write(value, out var message))
             {
                 _logger.LogError(message);
                 return _operationModel.CurrentValue;

@@ -82,7 +82,7 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
 
             try
             {
-                SetVoltage(Math.Min(voltage, _settings.Value.Mcp4725Settings.MaxVoltage));
+                SetVoltage(voltage);
             }
             catch (Exception e)
             {
