@@ -62,7 +62,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
 
         public void Start()
         {
-            _logger.LogInformation("ADS 1115 is starting to read channel.", new object[] { });
+            _logger.LogInformation("ADS 1115 is starting to read channel.");
             try
             {
                 if (Timer != null)
@@ -75,7 +75,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
             }
             catch (Exception e)
             {
-                _logger.LogError(e, "ADS 1115 was error for starting to read channel.", new object[] { });
+                _logger.LogError(e, "ADS 1115 was error for starting to read channel.");
             }
         }
 
@@ -85,7 +85,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
         /// </summary>
         public void Stop()
         {
-            _logger.LogInformation("ADS 1115 is stopping to read channel.", new object[] { });
+            _logger.LogInformation("ADS 1115 is stopping to read channel.");
             try
             {
                 if (Timer != null)
@@ -104,7 +104,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
             }
             catch (Exception e)
             {
-                _logger.LogError(e, "ADS 1115 was error for stopping to read channel.", new object[] { });
+                _logger.LogError(e, "ADS 1115 was error for stopping to read channel.");
             }
         }
 
@@ -147,7 +147,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
                 _result.LastStatus = false;
                 _result.LastErrorTime = DateTime.Now;
                 _result.LastErrorMessage = e.Message;
-                _logger.LogError(e, "ADS 1115 was error for reading to channels.", new object[] { });
+                _logger.LogError(e, "ADS 1115 was error for reading to channels.");
             }
             finally
             {

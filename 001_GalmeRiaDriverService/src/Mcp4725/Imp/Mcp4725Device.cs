@@ -86,7 +86,7 @@ namespace GalmeRia.Driver.Service.Mcp4725.Imp
             }
             catch (Exception e)
             {
-                _logger.LogError(e, "Mcp 4725 was error for setting voltage.", new object[] { });
+                _logger.LogError(e, "Mcp 4725 was error for setting voltage.");
                 errorMessage = e.Message;
                 return false;
             }

@@ -207,7 +207,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
             }
             catch (Exception e)
             {
-                _logger.LogError(e, "MCP 41010  Gain: {gain} was error for setting gain.", new object[] { });
+                _logger.LogError(e, "MCP 41010  Gain: {gain} was error for setting gain.");
                 errorMessage = e.Message;
                 return false;
             }
@@ -224,7 +224,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
             }
             catch (Exception e)
             {
-                _logger.LogError(e, "Ad 9833 Freq: {frequency}, Shape: {shape} was error for setting shape & frequency.", new object[] { });
+                _logger.LogError(e, "Ad 9833 Freq: {frequency}, Shape: {shape} was error for setting shape & frequency.");
                 errorMessage = e.Message;
                 return false;
             }
