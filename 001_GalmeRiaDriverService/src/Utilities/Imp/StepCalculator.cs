@@ -40,14 +40,12 @@ namespace GalmeRia.Driver.Service.Utilities.Imp
         {
             var value = new List<double>();
             var temp = minimum;
-            var sum = 0.0;
             do
             {
                 value.Add(Math.Max(minimum, Math.Min(temp, maximum)));
-                sum = temp + step;
-                temp = sum;
+                temp += step;
             }
-            while (sum <= maximum);
+            while (temp <= maximum);
 
             value = value.Distinct().ToList();
             if (value.Last() < maximum)
@@ -96,19 +94,14 @@ namespace GalmeRia.Driver.Service.Utilities.Imp
                 result.Reverse();
             }
 
-            ConvertExcel(value, result);
             return result;
-        }
-
-        private void ConvertExcel(List<double> x, List<double> y)
-        {
         }
 
         private List<double> CorrectSum(List<double> value)
         {
             var correct = new List<double>();
             value.ForEach(p => { correct.Add(Convert.ToDouble(p.ToString("0.000"))); });
-            return correct.ToList();
+            return correct;
         }
     }
 }
