@@ -49,7 +49,7 @@ namespace GalmeRia.Driver.Service.Txds
 				_taskSchedular.Stop();
 			}
 
-			_operationModel.TimespanToStopping = TimeSpan.FromSeconds(0);
+			_operationModel.TimespanToStopping = TimeSpan.Zero;
 			_operationModel.StartTime = DateTime.Now;
 			_operationModel.EndTime = DateTime.Now.AddMinutes(newModel.TimeMinute);
 			_operationModel.CurrentValue = default;

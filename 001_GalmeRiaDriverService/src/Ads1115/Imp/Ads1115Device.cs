@@ -161,7 +161,7 @@ namespace GalmeRia.Driver.Service.Ads1115.Imp
         /// </summary>
         private double ToVoltage(double value)
         {
-            return _settings.Value.Ads1115Settings.MaxValue * value / 32767;
+            return _settings.Value.Ads1115Settings.MaxValue * value / short.MaxValue;
         }
     }
 }

@@ -166,7 +166,7 @@ namespace GalmeRia.Driver.Service.Spi.Imp
                 // The cast to int truncates the fraction; a frequency above about 200 MHz would
                 // overflow the int.
                 long buffer = (int)((frequency * Scale) / ClockFrequency);
-                long freqlow = (buffer) & 0x3fff;
+                long freqlow = buffer & 0x3fff;
                 long freqhigh = (buffer >> 14) & 0x3fff;
 
                 if (setTacsShapeSettings)
